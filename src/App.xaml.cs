@@ -1,9 +1,11 @@
 using Prism.Ioc;
 using System.ComponentModel.Design;
 using System.Windows;
-using GameManagerClient;
-using GameManagerClient.ViewModels;
-using GameManagerClient.ViewModels.Dialogs;
+using GameManagerService;
+using GameManagerTestAppCore.Models;
+using Ixtelin.GameManagerClientLib;
+using Ixtelin.GameScannerCommon.Common;
+using log4net;
 using Prism.Services.Dialogs;
 using Prism.Unity;
 using GameManagerTestAppCore.ViewModels;
@@ -22,6 +24,21 @@ namespace GameManagerTestAppCore
             // MainWindow is resolved from the container so its IRegionManager argument is
             // injected, and it becomes the shell window.
             return Container.Resolve<MainWindow>();
+        }
+
+        /// <summary>
+        /// One SharedResources serves every section, on the stand-in service's client factory.
+        /// </summary>
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterSingleton<ISharedResources, SharedResources>();
+            containerRegistry.RegisterInstance<IGameManagerClientFactory>(new GameManagerServiceStandIn());
+            containerRegistry.RegisterInstance<ILog>(LogManager.GetLogger(typeof(App)));
+            containerRegistry.RegisterSingleton<ISerializers, Serializers>();
+            containerRegistry.RegisterSingleton<IGameSignatureHelper, GameSignatureHelper>();
+            containerRegistry.RegisterDialog<EgidLoginDialog, EgidLoginDialogViewModel>("EgidLoginDialog");
+            containerRegistry.RegisterDialog<CheckEgidConfirmationDialog, CheckEgidConfirmationDialogViewModel>("CheckEgidConfirmationDialog");
+            containerRegistry.RegisterDialog<SelectEgidEntryGuidDialog, SelectEgidEntryGuidDialogViewModel>("SelectEgidEntryGuidDialog");
         }
     }
 }

@@ -1,4 +1,3 @@
-using GameManagerTestAppCore.Command;
 using GameManagerTestAppCore.Models;
 
 using Prism.Commands;

@@ -103,7 +103,7 @@ namespace GameManagerTestAppCore.ViewModels
                 hasError = true;
             }
 
-            if ((g.SourceEx == GameSignature.GameSourceEx.Steam) && !String.IsNullOrEmpty(g.DefaultFolderExe32))
+            if ((g.SourceEx == GameSignature.GameSourceEx.E_GAMESOURCEEX_STEAM) && !String.IsNullOrEmpty(g.DefaultFolderExe32))
             {
                 // GetComponents splits the field into several paths, and each one must begin with
                 // \SteamApps\common\; one bad component fails the whole field.
@@ -114,7 +114,7 @@ namespace GameManagerTestAppCore.ViewModels
                 }
             }
 
-            if ((g.SourceEx == GameSignature.GameSourceEx.Steam) && !String.IsNullOrEmpty(g.DefaultFolderExe))
+            if ((g.SourceEx == GameSignature.GameSourceEx.E_GAMESOURCEEX_STEAM) && !String.IsNullOrEmpty(g.DefaultFolderExe))
             {
                 if (this.gameSignatureHelper.GetComponents(g.DefaultFolderExe).Any(d => !d.StartsWith(@"\SteamApps\common\", StringComparison.CurrentCultureIgnoreCase)))
                 {
@@ -123,25 +123,25 @@ namespace GameManagerTestAppCore.ViewModels
                 }
             }
 
-            if ((g.SourceEx == GameSignature.GameSourceEx.GOG) && !String.IsNullOrEmpty(g.DefaultFolderExe) && g.DefaultFolderExe.ToLower().Contains("gog games"))
+            if ((g.SourceEx == GameSignature.GameSourceEx.E_GAMESOURCEEX_GOG) && !String.IsNullOrEmpty(g.DefaultFolderExe) && g.DefaultFolderExe.ToLower().Contains("gog games"))
             {
                 StatusMessageEvent.Publish("ERROR: DefaultFolderExe shouldn't contain \"GOG Games\"");
                 hasError = true;
             }
 
-            if ((g.SourceEx == GameSignature.GameSourceEx.Ubisoft) && !String.IsNullOrEmpty(g.DefaultFolderExe) && g.DefaultFolderExe.ToLower().Contains("ubisoft game launcher"))
+            if ((g.SourceEx == GameSignature.GameSourceEx.E_GAMESOURCEEX_UPLAY) && !String.IsNullOrEmpty(g.DefaultFolderExe) && g.DefaultFolderExe.ToLower().Contains("ubisoft game launcher"))
             {
                 StatusMessageEvent.Publish("ERROR: DefaultFolderExe shouldn't contain \"Ubisoft Game Launcher\"");
                 hasError = true;
             }
 
-            if ((g.SourceEx == GameSignature.GameSourceEx.GOG) && !String.IsNullOrEmpty(g.RunningExe) && g.RunningExe.ToLower().Contains("gog games"))
+            if ((g.SourceEx == GameSignature.GameSourceEx.E_GAMESOURCEEX_GOG) && !String.IsNullOrEmpty(g.RunningExe) && g.RunningExe.ToLower().Contains("gog games"))
             {
                 StatusMessageEvent.Publish("ERROR: RunningExe shouldn't contain \"GOG Games\"");
                 hasError = true;
             }
 
-            if ((g.SourceEx == GameSignature.GameSourceEx.Steam) && !String.IsNullOrEmpty(g.RunningExe))
+            if ((g.SourceEx == GameSignature.GameSourceEx.E_GAMESOURCEEX_STEAM) && !String.IsNullOrEmpty(g.RunningExe))
             {
                 if (this.gameSignatureHelper.GetComponents(g.RunningExe).Any(d => !d.StartsWith(@"\SteamApps\common\", StringComparison.CurrentCultureIgnoreCase)))
                 {
@@ -150,7 +150,7 @@ namespace GameManagerTestAppCore.ViewModels
                 }
             }
 
-            if ((g.SourceEx == GameSignature.GameSourceEx.Ubisoft) && !String.IsNullOrEmpty(g.RunningExe) && g.RunningExe.ToLower().Contains("ubisoft game launcher"))
+            if ((g.SourceEx == GameSignature.GameSourceEx.E_GAMESOURCEEX_UPLAY) && !String.IsNullOrEmpty(g.RunningExe) && g.RunningExe.ToLower().Contains("ubisoft game launcher"))
             {
                 StatusMessageEvent.Publish("ERROR: RunningExe shouldn't contain \"Ubisoft Game Launcher\"");
                 hasError = true;
