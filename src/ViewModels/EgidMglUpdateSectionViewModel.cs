@@ -409,8 +409,50 @@ namespace GameManagerTestAppCore.ViewModels
             }
         }
 
+        /// <summary>
+        /// Pages through the staging game infos that belong in the MGL, Limit a request, until a
+        /// page comes back short or cancel is asked, then compares them with the MGL as the staging
+        /// set, as a loaded staging file is.
+        /// </summary>
         private async void DownloadAllMglGameInfoSets()
         {
+            this.IsWorking = true;
+            this.RequestCancelOperation = false;
+
+            try
+            {
+                if (GetUserNameAndPassword(false))
+                {
+                    this.mglGameInfoSets = new Dictionary<Guid, GameSignature>();
+                    var offset = 0;
+                    List<GameSignature> page;
+                    do
+                    {
+                        page = await this.GameManagerClient.GetGameInfosAsync(this.userName, this.password?.Password, InMglFilter, offset, Limit);
+                        foreach (var gameInfo in page)
+                        {
+                            this.mglGameInfoSets[gameInfo.EntryGUID] = gameInfo;
+                        }
+
+                        this.StatusMessageEvent.Publish($"Downloaded {page.Count} MGL game infos from offset {offset}");
+                        offset += Limit;
+                    }
+                    while (page.Count == Limit && !RequestCancelOperation);
+
+                    this.StatusMessageEvent.Publish($"Downloaded {this.mglGameInfoSets.Count} MGL game infos in all");
+                    this.stageMGLSet = this.mglGameInfoSets;
+                    RefreshStageDataV2(this.stageMGLSet);
+                }
+            }
+            catch (Exception ex)
+            {
+                this.StatusMessageEvent.Publish("Error downloading MGL game infos: " + ex.Message);
+            }
+            finally
+            {
+                this.IsWorking = false;
+                this.RequestCancelOperation = false;
+            }
         }
 
         /// <summary>
@@ -624,7 +666,7 @@ namespace GameManagerTestAppCore.ViewModels
                     gamesToPush.Add(game.Data);
 
                     //Remove game from the list, ignore adding to mgl since this only gets exported to prod 
-                    this.StagingDifferentThanProduction.Remove(new SelectableData<GameSignature>(game.Data));
+                    this.StagingDifferentThanProduction.Remove(game);
 
                     // Logs the game's display name and EntryGUID for clean up purposes
                     this.StatusMessageEvent.Publish($"Updating \"{game.Data.DisplayName}\" - \"{game.Data.EntryGUID}\" with the following differences: \n");

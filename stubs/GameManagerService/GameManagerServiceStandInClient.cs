@@ -224,6 +224,29 @@ namespace GameManagerService
 
         public Task<string> GetGameColorAsync(GameInfo gameInfo) => this.GetSetting<string>(gameInfo, GameColor);
 
+        /// <summary>
+        /// Pages through the staging store in display name order; refused without credentials.
+        /// The filter's field is the store's include_in_mgl, the signature's IncludeInMgl.
+        /// </summary>
+        public Task<List<GameSignature>> GetGameInfosAsync(string userName, string password, string filter, int offset, int limit) => this.Call(() =>
+        {
+            if (!HasCredentials(userName, password))
+            {
+                throw new UnauthorizedAccessException("The EGID needs a user name and password.");
+            }
+
+            var condition = filter.Split('=', 2);
+            if (condition[0] != "include_in_mgl")
+            {
+                throw new ArgumentException("Unknown game info field: " + condition[0]);
+            }
+
+            return this.service.Staging.Values.Where(g => g.IncludeInMgl == condition[1])
+                       .OrderBy(g => g.DisplayName).ThenBy(g => g.EntryGUID)
+                       .Skip(offset).Take(limit)
+                       .Select(g => g.Clone<GameSignature>()).ToList();
+        });
+
         public Task<GameSettingsList> GetGameSettingsListAsync() => this.Call(() => new GameSettingsList
         {
             UserId = this.userId,

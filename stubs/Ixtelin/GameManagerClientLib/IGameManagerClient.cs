@@ -106,6 +106,12 @@ namespace Ixtelin.GameManagerClientLib
 
         Task<GameSettingsList> GetGameSettingsListAsync();
 
+        /// <summary>
+        /// One page of the staging store's game infos that match a filter such as
+        /// "include_in_mgl=1": at most <paramref name="limit"/> from <paramref name="offset"/> on.
+        /// </summary>
+        Task<List<GameSignature>> GetGameInfosAsync(string userName, string password, string filter, int offset, int limit);
+
         Task<GameAttributeState> GetHiddenStateAsync(GameInfo gameInfo);
 
         Task<GameAttributeState> GetHwBoostStateAsync(GameInfo gameInfo);
