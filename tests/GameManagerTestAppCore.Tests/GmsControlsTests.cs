@@ -1,7 +1,10 @@
 namespace GameManagerTestAppCore.Tests
 {
     using System;
+    using System.IO;
+    using System.Reflection;
     using System.Threading.Tasks;
+    using GameManagerService;
     using System.Windows.Input;
     using GameManagerTestAppCore.ViewModels;
     using Ixtelin.GameManagerClientLib;
@@ -64,6 +67,42 @@ namespace GameManagerTestAppCore.Tests
             Assert.Equal(("Custom", "TestUser"), (controls.AppName, controls.UserId));
             Assert.Equal("Finished creating GMS Client, connected: ", program.Messages[1]);
             Assert.False(((ICommand)settings.CommandGetGameSettings).CanExecute(null));
+        }
+
+        [Fact]
+        public async Task ADisconnectThatThrowsIsLoggedAndTheNewClientStillConnects()
+        {
+            var factory = new SwitchingFactory();
+            using var program = new ProgramHarness(factory);
+            factory.Next = DispatchProxy.Create<IGameManagerClient, DisconnectFailingClient>();
+            await program.SharedResources.GetGameManagerClientAsync("Custom", "Alice");
+            var settings = new GameSettingsListSectionViewModel(program.SharedResources, program.EventAggregator);
+            factory.Next = await new GameManagerServiceStandIn(program.Folder).CreateGameManagerClientAsync("Custom", "Bob");
+
+            var client = await program.SharedResources.GetGameManagerClientAsync("Custom", "Bob");
+
+            Assert.Equal("Error disconnecting the previous GMS client: pipe broken", Assert.Single(program.Log.GetEvents()).RenderedMessage);
+            Assert.Same(factory.Next, client);
+            Assert.Same(client, settings.GameManagerClient);
+            Assert.Equal("Bob", program.SharedResources.CurrentUserId);
+        }
+
+        /// <summary>
+        /// A client whose disconnect fails; its other calls do nothing.
+        /// </summary>
+        public class DisconnectFailingClient : DispatchProxy
+        {
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                return targetMethod.Name == nameof(IGameManagerClient.DisconnectFromServiceAsync) ? Task.FromException(new IOException("pipe broken")) : null;
+            }
+        }
+
+        private class SwitchingFactory : IGameManagerClientFactory
+        {
+            public IGameManagerClient Next { get; set; }
+
+            public Task<IGameManagerClient> CreateGameManagerClientAsync(string appName, string userId) => Task.FromResult(this.Next);
         }
 
         private class ThrowingFactory : IGameManagerClientFactory
