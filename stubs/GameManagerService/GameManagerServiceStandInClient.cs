@@ -182,10 +182,14 @@ namespace GameManagerService
             return GameScannerErrorCode.E_SUCCESS;
         });
 
+        /// <summary>
+        /// Raises the disconnected event at once, on the caller's thread: the program drops its
+        /// handlers as soon as the client is replaced.
+        /// </summary>
         public Task DisconnectFromServiceAsync()
         {
             this.connected = false;
-            this.Post(() => this.ServiceDisconnectedEvent?.Invoke(this, null));
+            this.ServiceDisconnectedEvent?.Invoke(this, null);
             return Task.CompletedTask;
         }
 
