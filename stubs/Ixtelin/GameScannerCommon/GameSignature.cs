@@ -4,6 +4,7 @@ namespace Ixtelin.GameScannerCommon
 {
     using System;
     using System.IO;
+    using System.Linq;
     using System.Xml.Serialization;
 
     /// <summary>
@@ -96,6 +97,22 @@ namespace Ixtelin.GameScannerCommon
                 stream.Position = 0;
                 return (T)serializer.Deserialize(stream);
             }
+        }
+
+        /// <summary>
+        /// True when every property of the other signature is equal to this one's.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            return obj is GameSignature other && typeof(GameSignature).GetProperties().All(property => Equals(property.GetValue(this), property.GetValue(other)));
+        }
+
+        /// <summary>
+        /// From the EntryGUID alone, which equal signatures share and which an edit never changes.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return this.EntryGUID.GetHashCode();
         }
 
         /// <summary>
