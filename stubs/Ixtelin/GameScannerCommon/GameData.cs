@@ -35,6 +35,11 @@ namespace Ixtelin.GameScannerCommon
         public string INFO_DisplayName { get; set; }
 
         public Guid INFO_EntryGUID { get; set; }
+
+        public override string ToString()
+        {
+            return $"{this.INFO_DisplayName} - {this.INFO_EntryGUID}: {nameof(this.ATT_GameColor)} = {this.ATT_GameColor}";
+        }
     }
 
     /// <summary>
