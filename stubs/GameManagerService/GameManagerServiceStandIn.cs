@@ -73,6 +73,19 @@ namespace GameManagerService
             return Task.FromResult<IGameManagerClient>(new GameManagerServiceStandInClient(this, userId));
         }
 
+        /// <summary>
+        /// A deep copy, made through XML, as a real service's answers cross a process boundary.
+        /// </summary>
+        internal static T Copy<T>(T value)
+        {
+            using (var stream = new MemoryStream())
+            {
+                new XmlSerializer(typeof(T)).Serialize(stream, value);
+                stream.Position = 0;
+                return ReadXml<T>(stream);
+            }
+        }
+
         internal static T ReadXml<T>(Stream stream)
         {
             return (T)new XmlSerializer(typeof(T)).Deserialize(stream);

@@ -1,6 +1,7 @@
 // Plain in-process stand-in for the game manager service's client: every call is answered from the
 // stand-in service's state and folder, and every change of state raises the client event that a
-// real service would send.
+// real service would send. What a call returns or an event carries is a copy of the service's
+// state, which changes only through its calls.
 namespace GameManagerService
 {
     using System;
@@ -214,7 +215,7 @@ namespace GameManagerService
 
         public Task<string> GetAliasAsync(GameInfo gameInfo) => this.GetSetting<string>(gameInfo, Alias);
 
-        public Task<List<GameSignatureWithPid>> GetCurrentRunningGamesListAsync() => this.Call(() => this.service.RunningGames.ToList());
+        public Task<List<GameSignatureWithPid>> GetCurrentRunningGamesListAsync() => this.Call(() => GameManagerServiceStandIn.Copy(this.service.RunningGames));
 
         public Task<string> GetDefaultColorFromExeAsync(string path) => this.Call(() => DefaultColor(path));
 
@@ -265,9 +266,9 @@ namespace GameManagerService
 
         public Task<GameLastPlayedInfo> GetLastPlayedGameAsync() => this.Call(() => this.RecentPlayedGames().FirstOrDefault());
 
-        public Task<List<GameSignature>> GetLocalGameListAsync() => this.Call(() => this.service.LocalGameList.ToList());
+        public Task<List<GameSignature>> GetLocalGameListAsync() => this.Call(() => GameManagerServiceStandIn.Copy(this.service.LocalGameList));
 
-        public Task<GameSignatureList> GetMasterGameListAsync() => this.Call(() => this.service.MasterGameList);
+        public Task<GameSignatureList> GetMasterGameListAsync() => this.Call(() => GameManagerServiceStandIn.Copy(this.service.MasterGameList));
 
         public Task<GameSignatureList> GetMasterGameListFromGzFileAsync(string path) => this.Call(() => ReadGzList(path));
 
@@ -294,7 +295,7 @@ namespace GameManagerService
 
         public Task<int> GetTotalPlayedTimeAsync(GameInfo gameInfo) => this.Call(() => this.Record(gameInfo).PlayedSeconds);
 
-        public Task<List<GameSignature>> GetUserGameListAsync() => this.Call(() => this.UserGameList.ToList());
+        public Task<List<GameSignature>> GetUserGameListAsync() => this.Call(() => GameManagerServiceStandIn.Copy(this.UserGameList));
 
         public Task<DateTime> GetUserLastInteractTimeAsync(GameInfo gameInfo) => this.Call(() => this.Record(gameInfo).LastInteract);
 
@@ -343,19 +344,21 @@ namespace GameManagerService
             };
             var process = new Process { StartInfo = startInfo, EnableRaisingEvents = true };
             var started = DateTime.Now;
-            GameSignatureWithPid running = null;
+            var running = new GameSignatureWithPid { Signature = gameSignature.Clone<GameSignature>() };
 
-            // The exit handler takes the service's lock, so it waits until the game is listed.
+            // The exit handler reads the running entry under the service's lock, so it waits until
+            // the game is listed with its pid.
             process.Exited += (sender, e) => this.OnGameExited(running, started);
             process.Start();
-            running = new GameSignatureWithPid { Signature = gameSignature, Pid = process.Id };
+            running.Pid = process.Id;
             this.service.RunningGames.Add(running);
+            var startedGame = GameManagerServiceStandIn.Copy(running);
             record.PlayCount++;
             record.LastPlayed = record.LastInteract = this.service.InteractTimes[gameSignature.EntryGUID] = started;
             this.Post(() =>
             {
                 this.GameStartedEvent?.Invoke(this, new GameSignatureEventArgs { GameSignature = gameSignature });
-                this.GameStartedWithPidEvent?.Invoke(this, new GameSignatureWithPidEventArgs { GameSignatureWithPid = running });
+                this.GameStartedWithPidEvent?.Invoke(this, new GameSignatureWithPidEventArgs { GameSignatureWithPid = startedGame });
                 this.ProcessStartedEvent?.Invoke(this, new ProcessInfoEventArgs { ProcessInfo = $"{gameSignature.LaunchExe} (PID = {running.Pid})" });
             });
             return true;
@@ -540,10 +543,11 @@ namespace GameManagerService
 
         private void OnGameExited(GameSignatureWithPid stopped, DateTime started)
         {
-            var gameSignature = stopped.Signature;
+            GameSignature gameSignature;
             var duration = DateTime.Now - started;
             lock (this.service)
             {
+                gameSignature = stopped.Signature;
                 this.service.RunningGames.Remove(stopped);
                 var record = this.Record(gameSignature.EntryGUID, gameSignature.DisplayName);
                 record.PlayedSeconds += (int)duration.TotalSeconds;
@@ -581,7 +585,7 @@ namespace GameManagerService
 
         private void RaiseLocalGameListUpdated()
         {
-            var games = this.service.LocalGameList.ToList();
+            var games = GameManagerServiceStandIn.Copy(this.service.LocalGameList);
             this.Post(() => this.LocalGameListXmlUpdatedEvent?.Invoke(this, new GameSignatureListEventArgs { GameSignatures = games }));
         }
 
@@ -593,7 +597,7 @@ namespace GameManagerService
 
         private void RaiseUserGameListUpdated()
         {
-            var games = this.UserGameList.ToList();
+            var games = GameManagerServiceStandIn.Copy(this.UserGameList);
             this.Post(() => this.UserGameListXmlUpdatedEvent?.Invoke(this, new GameSignatureListWithUserIdEventArgs { GameSignatures = games }));
         }
 
@@ -642,12 +646,14 @@ namespace GameManagerService
                     }
 
                     found.Add(game);
-                    this.Post(() => this.GameFoundEvent?.Invoke(this, new GameSignatureEventArgs { GameSignature = game }));
+                    var foundGame = game.Clone<GameSignature>();
+                    this.Post(() => this.GameFoundEvent?.Invoke(this, new GameSignatureEventArgs { GameSignature = foundGame }));
                 }
             }
             finally
             {
                 var completed = !cancellation.IsCancellationRequested;
+                var foundGames = GameManagerServiceStandIn.Copy(found);
                 lock (this.service)
                 {
                     if (completed)
@@ -661,7 +667,7 @@ namespace GameManagerService
 
                 this.Post(() =>
                 {
-                    this.GameScanFinishedEvent?.Invoke(this, new ScannedGameSignatureListEventArgs { ScanCompleted = completed, GameSignatures = found });
+                    this.GameScanFinishedEvent?.Invoke(this, new ScannedGameSignatureListEventArgs { ScanCompleted = completed, GameSignatures = foundGames });
                     this.ScanningFinishedEvent?.Invoke(this, new GameScanningEventArgs());
                 });
             }
@@ -677,8 +683,8 @@ namespace GameManagerService
             record.Settings[name] = value;
             this.RaiseSettingsUpdated(gameInfo.EntryGUID, record);
 
-            var local = this.service.LocalGameList.FirstOrDefault(g => g.EntryGUID == gameInfo.EntryGUID);
-            var user = this.UserGameList.FirstOrDefault(g => g.EntryGUID == gameInfo.EntryGUID);
+            var local = this.service.LocalGameList.FirstOrDefault(g => g.EntryGUID == gameInfo.EntryGUID)?.Clone<GameSignature>();
+            var user = this.UserGameList.FirstOrDefault(g => g.EntryGUID == gameInfo.EntryGUID)?.Clone<GameSignature>();
             this.Post(() =>
             {
                 if (local != null)
