@@ -419,7 +419,7 @@ namespace GameManagerTestAppCore.ViewModels
         {
             try
             {
-                this.StatusMessageEvent.Publish("Calling GetRecentPlayedGames: numEntries");
+                this.StatusMessageEvent.Publish($"Calling GetRecentPlayedGames: {numEntries}");
                 // A null entry count is sent to the service as 0. What the service returns for 0
                 // depends on the service.
                 List<GameLastPlayedInfo> result = await this.GameManagerClient.GetRecentPlayedGamesAsync(numEntries ?? 0);

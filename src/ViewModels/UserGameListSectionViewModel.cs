@@ -212,7 +212,7 @@ namespace GameManagerTestAppCore.ViewModels
 
                 if (uglList != null)
                 {
-                    StatusMessageEvent.Publish($"Number of games in LGL: {uglList.Count}");
+                    StatusMessageEvent.Publish($"Number of games in UGL: {uglList.Count}");
 
                     await GetGameColors();
 
