@@ -73,7 +73,7 @@ namespace GameManagerTestAppCore.Models
             {
                await GameManagerClient.DisconnectFromServiceAsync();
                // Cleared only if disconnecting succeeded. If it threw, the old client stays set
-               // until the assignment below.
+               // until the assignment below, or until creating the new one fails.
                GameManagerClient = null;
             }
             catch (Exception e)
@@ -86,7 +86,7 @@ namespace GameManagerTestAppCore.Models
          try
          {
             // Assigned through the property, so commands observing GameManagerClient re-check. If
-            // creation throws, the property keeps its previous value.
+            // creation throws, the property is cleared, so no earlier client is handed back.
             GameManagerClient = await gameManagerClientFactory.CreateGameManagerClientAsync(appName, userId);
 
             if (gameManagerClient != null)
@@ -100,6 +100,7 @@ namespace GameManagerTestAppCore.Models
          catch (Exception e)
          {
             logger?.Error($"Error creating GMS client: {e.Message}", e);
+            GameManagerClient = null;
          }
 
          return gameManagerClient;
