@@ -353,12 +353,12 @@ namespace GameManagerTestAppCore.ViewModels
             {
                 this.SetProperty(ref productiongDifferentThanstaginSelectedItem, value);
 
-                if (value != null && this.prodMGLSet != null)
+                if (value != null && this.stageMGLSet != null)
                 {
-                    GameSignature prodValue;
-                    if (this.prodMGLSet.TryGetValue(value.Data.EntryGUID, out prodValue))
+                    GameSignature stageValue;
+                    if (this.stageMGLSet.TryGetValue(value.Data.EntryGUID, out stageValue))
                     {
-                        this.StagingAndProductionDifferences = this.GetDifferences(prodValue, value.Data, "Staging", "Production");
+                        this.StagingAndProductionDifferences = this.GetDifferences(stageValue, value.Data, "Staging", "Production");
                     }
                 }
             }
@@ -737,7 +737,7 @@ namespace GameManagerTestAppCore.ViewModels
 
         private void RefreshStageDataV2(Dictionary<Guid, GameSignature> dataSet)
         {
-            // ToDictionary throws on a duplicate EntryGUID in the master list. The load methods'
+            // ToDictionary throws on a duplicate EntryGUID in the master list. The callers'
             // catch blocks then report the failure and skip the refresh.
             mglLookup = SharedResources.MasterGameList.ToDictionary(g => g.EntryGUID);
 
@@ -1055,24 +1055,29 @@ namespace GameManagerTestAppCore.ViewModels
 
         /// <summary>
         /// Recomputes the comparisons from the sets already loaded without reading the files again.
-        /// A set that was never loaded is skipped.
+        /// A set that was never loaded is skipped. A failure, such as no master list or a
+        /// duplicate EntryGUID in it, is reported as the load methods report it.
         /// </summary>
         private void RefreshData()
         {
-
-            if (stageMGLSet != null)
+            try
             {
-                //Refresh Staging related data
-                RefreshStageDataV2(stageMGLSet);
-            }
+                if (stageMGLSet != null)
+                {
+                    //Refresh Staging related data
+                    RefreshStageDataV2(stageMGLSet);
+                }
 
-            if (prodMGLSet != null)
+                if (prodMGLSet != null)
+                {
+                    // Refresh production related data
+                    RefreshProdDataV2(prodMGLSet);
+                }
+            }
+            catch (Exception e)
             {
-                // Refresh production related data
-                RefreshProdDataV2(prodMGLSet);
+                this.StatusMessageEvent.Publish("Refreshing the data threw an exception: " + e.Message);
             }
-
-
         }
 
 
