@@ -312,41 +312,47 @@ namespace GameManagerTestAppCore.ViewModels
 
 
         /// <summary>
-        /// No try/catch here, so a missing folder or an unreadable file raises out of an async void
-        /// method.
+        /// A missing folder or an unreadable file is reported as a status message.
         /// </summary>
         private async void GenerateMglFromRepo(string folder)
         {
-            StatusMessageEvent.Publish($"Generating MGL from Repo at {folder}");
-
-            // Only the top folder is searched first; subfolders, one level deep, are searched only
-            // when the top holds no XML at all.
-            var files = Directory.EnumerateFiles(folder, "*.xml").ToList();
-
-            // if no files found, then try subfolders
-            if (files.Count == 0)
+            try
             {
-                foreach (var dir in Directory.EnumerateDirectories(folder))
-                {
-                    files.AddRange(Directory.EnumerateFiles(dir, "*.xml"));
-                }
-            }
+                StatusMessageEvent.Publish($"Generating MGL from Repo at {folder}");
 
-            var gsList = new List<GameSignature>();
-            foreach (var file in files)
+                // Only the top folder is searched first; subfolders, one level deep, are searched only
+                // when the top holds no XML at all.
+                var files = Directory.EnumerateFiles(folder, "*.xml").ToList();
+
+                // if no files found, then try subfolders
+                if (files.Count == 0)
+                {
+                    foreach (var dir in Directory.EnumerateDirectories(folder))
+                    {
+                        files.AddRange(Directory.EnumerateFiles(dir, "*.xml"));
+                    }
+                }
+
+                var gsList = new List<GameSignature>();
+                foreach (var file in files)
+                {
+                    // Files that fail to deserialize come back null and are skipped, so the reported
+                    // count covers only the signatures that were read.
+                    var gs = this.serializers.XmlSerializer.DeserializePath<GameSignature>(file, true);
+                    if (gs != null)
+                    {
+                        gsList.Add(gs);
+                    }
+                }
+
+                // The sort by display name matches the order the load paths use.
+                this.MglSource = new ObservableCollection<GameSignature>(gsList.OrderBy(g => g.DisplayName));
+                StatusMessageEvent.Publish($"Generated MGL with {gsList.Count} games");
+            }
+            catch (Exception ex)
             {
-                // Files that fail to deserialize come back null and are skipped, so the reported
-                // count covers only the signatures that were read.
-                var gs = this.serializers.XmlSerializer.DeserializePath<GameSignature>(file, true);
-                if (gs != null)
-                {
-                    gsList.Add(gs);
-                }
+                StatusMessageEvent.Publish($"Calling GenerateMglFromRepo threw an exception: {ex.Message}");
             }
-
-            // The sort by display name matches the order the load paths use.
-            this.MglSource = new ObservableCollection<GameSignature>(gsList.OrderBy(g => g.DisplayName));
-            StatusMessageEvent.Publish($"Generated MGL with {gsList.Count} games");
         }
 
         private async void GetMasterGameList()
