@@ -20,7 +20,8 @@ namespace GameManagerTestAppCore.ViewModels
 
         public SelectEgidEntryGuidDialogViewModel()
         {
-            OkCommand = new DelegateCommand(OnOk);
+            // OK needs a chosen entry, since it returns that entry's EntryGUID.
+            OkCommand = new DelegateCommand(OnOk, () => SelectedGameInfo != null).ObservesProperty(() => SelectedGameInfo);
             CancelCommand = new DelegateCommand(OnCancel);
         }
 

@@ -59,6 +59,17 @@ namespace GameManagerTestAppCore.Tests
             Assert.Equal(ButtonResult.Cancel, result.Result);
         }
 
+        [Fact]
+        public void SelectEgidEntryGuidOffersOkOnlyWithASelection()
+        {
+            var entries = new List<GameSignature>();
+            var viewModel = Open(new GameSignature { EntryGUID = Guid.NewGuid() }, entries);
+
+            Assert.False(((ICommand)viewModel.OkCommand).CanExecute(null));
+            viewModel.SelectedGameInfo = new GameSignature { EntryGUID = Guid.NewGuid() };
+            Assert.True(((ICommand)viewModel.OkCommand).CanExecute(null));
+        }
+
         private static SelectEgidEntryGuidDialogViewModel Open(GameSignature signature, List<GameSignature> entries)
         {
             var parameters = new DialogParameters();
