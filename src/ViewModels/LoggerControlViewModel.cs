@@ -33,8 +33,7 @@ namespace GameManagerTestAppCore.ViewModels
         }
 
         /// <summary>
-        /// Static, so every instance shares one lock object. The Add calls here do not take it
-        /// themselves.
+        /// Static, so every instance shares one lock object. Every change to the log takes it.
         /// </summary>
         private static object syncLock = new object();
 
@@ -57,64 +56,64 @@ namespace GameManagerTestAppCore.ViewModels
         protected override void GameManagerClientOnChildStartedEvent(object sender, ChildStartedEventArgs e)
         {
             base.GameManagerClientOnChildStartedEvent(sender, e);
-            logData.Add(new LogData($"ChildStarted: {e.ChildStartPathPid}"));
+            AddLogData(new LogData($"ChildStarted: {e.ChildStartPathPid}"));
         }
 
         protected override void GameManagerClientOnGameFoundEvent(object sender, GameSignatureEventArgs e)
         {
             base.GameManagerClientOnGameFoundEvent(sender, e);
-            logData.Add(new LogData($"GameFound: {e.GameSignature.DisplayName} - {e.GameSignature.EntryGUID} - {e.GameSignature.LaunchExe}"));
+            AddLogData(new LogData($"GameFound: {e.GameSignature.DisplayName} - {e.GameSignature.EntryGUID} - {e.GameSignature.LaunchExe}"));
         }
 
         protected override void GameManagerClientOnGameManagerServiceStartedEvent(object sender, EventArgs e)
         {
             base.GameManagerClientOnGameManagerServiceStartedEvent(sender, e);
-            logData.Add(new LogData("ServiceStarted"));
+            AddLogData(new LogData("ServiceStarted"));
         }
 
         protected override void GameManagerClientOnGameManagerServiceStoppedEvent(object sender, EventArgs e)
         {
             base.GameManagerClientOnGameManagerServiceStoppedEvent(sender, e);
-            logData.Add(new LogData("ServiceStopped"));
+            AddLogData(new LogData("ServiceStopped"));
         }
 
         protected override void GameManagerClientOnGameScanFinishedEvent(object sender, 
                                                                          ScannedGameSignatureListEventArgs e)
         {
             base.GameManagerClientOnGameScanFinishedEvent(sender, e);
-            logData.Add(new LogData($"GameScanFinished ({e.ScanCompleted}): Found {e.GameSignatures.Count} games"));
+            AddLogData(new LogData($"GameScanFinished ({e.ScanCompleted}): Found {e.GameSignatures.Count} games"));
         }
 
         protected override void GameManagerClientOnGameSettingsListUpdatedEvent(object sender, 
                                                                                 GameSettingsListWithUserIdEventArgs e)
         {
             base.GameManagerClientOnGameSettingsListUpdatedEvent(sender, e);
-            logData.Add(new LogData($"GameSettingsListUpdated ({e.UserId}): {e.GameSettings}"));
+            AddLogData(new LogData($"GameSettingsListUpdated ({e.UserId}): {e.GameSettings}"));
         }
 
         protected override void GameManagerClientOnGameStartedEvent(object sender, GameSignatureEventArgs e)
         {
             base.GameManagerClientOnGameStartedEvent(sender, e);
-            logData.Add(new LogData($"GameStarted: {e.GameSignature.DisplayName} - {e.GameSignature.EntryGUID} - {e.GameSignature.LaunchExe}"));
+            AddLogData(new LogData($"GameStarted: {e.GameSignature.DisplayName} - {e.GameSignature.EntryGUID} - {e.GameSignature.LaunchExe}"));
         }
 
         protected override void GameManagerClientOnGameStartedWithPidEvent(object sender, GameSignatureWithPidEventArgs e)
         {
             base.GameManagerClientOnGameStartedWithPidEvent(sender, e);
-            logData.Add(new LogData($"GameStartedWithPid (PID = {e.GameSignatureWithPid.Pid}): {e.GameSignatureWithPid.Signature.DisplayName} " + 
+            AddLogData(new LogData($"GameStartedWithPid (PID = {e.GameSignatureWithPid.Pid}): {e.GameSignatureWithPid.Signature.DisplayName} " + 
                                     $"- {e.GameSignatureWithPid.Signature.EntryGUID} - {e.GameSignatureWithPid.Signature.LaunchExe}"));
         }
 
         protected override void GameManagerClientOnGameStoppedEvent(object sender, GameSignatureEventArgs e)
         {
             base.GameManagerClientOnGameStoppedEvent(sender, e);
-            logData.Add(new LogData($"GameStopped: {e.GameSignature.DisplayName} - {e.GameSignature.EntryGUID} - {e.GameSignature.LaunchExe}"));
+            AddLogData(new LogData($"GameStopped: {e.GameSignature.DisplayName} - {e.GameSignature.EntryGUID} - {e.GameSignature.LaunchExe}"));
         }
 
         protected override void GameManagerClientOnGameStoppedWithPidEvent(object sender, GameSignatureWithPidEventArgs e)
         {
             base.GameManagerClientOnGameStoppedWithPidEvent(sender, e);
-            logData.Add(new LogData($"GameStoppedWithPid (PID = {e.GameSignatureWithPid.Pid}): {e.GameSignatureWithPid.Signature.DisplayName} " + 
+            AddLogData(new LogData($"GameStoppedWithPid (PID = {e.GameSignatureWithPid.Pid}): {e.GameSignatureWithPid.Signature.DisplayName} " + 
                                     $"- {e.GameSignatureWithPid.Signature.EntryGUID} - {e.GameSignatureWithPid.Signature.LaunchExe}"));
         }
 
@@ -122,7 +121,7 @@ namespace GameManagerTestAppCore.ViewModels
                                                                                 GameSignatureWithDurationEventArgs e)
         {
             base.GameManagerClientOnGameStoppedWithDurationEvent(sender, e);
-            logData.Add(new LogData($"GameStoppedWithDuration (duration = {e.GameSignatureWithDuration.Duration}): {e.GameSignatureWithDuration.Signature.DisplayName} " +
+            AddLogData(new LogData($"GameStoppedWithDuration (duration = {e.GameSignatureWithDuration.Duration}): {e.GameSignatureWithDuration.Signature.DisplayName} " +
                                     $"- {e.GameSignatureWithDuration.Signature.EntryGUID} - {e.GameSignatureWithDuration.Signature.LaunchExe}"));
         }
 
@@ -130,7 +129,7 @@ namespace GameManagerTestAppCore.ViewModels
                                                                                        GameSignatureWithPathEventArgs e)
         {
             base.GameManagerClientOnLeagueOfLegendsLauncherStartedEvent(sender, e);
-            logData.Add(new LogData($"LeagueOfLegendsLauncherStarted: {e.GameSignatureWithPath.Path} - {e.GameSignatureWithPath.Signature.DisplayName} " + 
+            AddLogData(new LogData($"LeagueOfLegendsLauncherStarted: {e.GameSignatureWithPath.Path} - {e.GameSignatureWithPath.Signature.DisplayName} " + 
                                     $"- {e.GameSignatureWithPath.Signature.EntryGUID} - {e.GameSignatureWithPath.Signature.LaunchExe}"));
         }
 
@@ -138,7 +137,7 @@ namespace GameManagerTestAppCore.ViewModels
                                                                                        GameSignatureWithPathEventArgs e)
         {
             base.GameManagerClientOnLeagueOfLegendsLauncherStoppedEvent(sender, e);
-            logData.Add(new LogData($"LeagueOfLegendsLauncherStopped: {e.GameSignatureWithPath.Path} - {e.GameSignatureWithPath.Signature.DisplayName} " + 
+            AddLogData(new LogData($"LeagueOfLegendsLauncherStopped: {e.GameSignatureWithPath.Path} - {e.GameSignatureWithPath.Signature.DisplayName} " + 
                                     $"- {e.GameSignatureWithPath.Signature.EntryGUID} - {e.GameSignatureWithPath.Signature.LaunchExe}"));
         }
 
@@ -146,7 +145,7 @@ namespace GameManagerTestAppCore.ViewModels
                                                                                GameSignatureWithPidEventArgs e)
         {
             base.GameManagerClientOnLeagueOfLegendsStartedEvent(sender, e);
-            logData.Add(new LogData($"LeagueOfLegendsStarted (PID = {e.GameSignatureWithPid.Pid}): {e.GameSignatureWithPid.Signature.DisplayName} " + 
+            AddLogData(new LogData($"LeagueOfLegendsStarted (PID = {e.GameSignatureWithPid.Pid}): {e.GameSignatureWithPid.Signature.DisplayName} " + 
                                     $"- {e.GameSignatureWithPid.Signature.EntryGUID} - {e.GameSignatureWithPid.Signature.LaunchExe}"));
         }
 
@@ -154,7 +153,7 @@ namespace GameManagerTestAppCore.ViewModels
                                                                                GameSignatureWithPidEventArgs e)
         {
             base.GameManagerClientOnLeagueOfLegendsStoppedEvent(sender, e);
-            logData.Add(new LogData($"LeagueOfLegendsStopped (PID = {e.GameSignatureWithPid.Pid}): {e.GameSignatureWithPid.Signature.DisplayName} " + 
+            AddLogData(new LogData($"LeagueOfLegendsStopped (PID = {e.GameSignatureWithPid.Pid}): {e.GameSignatureWithPid.Signature.DisplayName} " + 
                                     $"- {e.GameSignatureWithPid.Signature.EntryGUID} - {e.GameSignatureWithPid.Signature.LaunchExe}"));
         }
 
@@ -162,34 +161,34 @@ namespace GameManagerTestAppCore.ViewModels
                                                                                 GameSignatureListEventArgs e)
         {
             base.GameManagerClientOnLocalGameListXmlUpdatedEvent(sender, e);
-            logData.Add(new LogData($"LocalGameListXmlUpdated: {e.GameSignatures.Count} games"));
+            AddLogData(new LogData($"LocalGameListXmlUpdated: {e.GameSignatures.Count} games"));
         }
 
         protected override void GameManagerClientOnLocalGameSignatureUpdatedEvent(object sender,
                                                                                    GameSignatureUpdatedEventArgs e)
         {
             base.GameManagerClientOnLocalGameSignatureUpdatedEvent(sender, e);
-            logData.Add(new LogData($"LocalGameSignatureUpdated: Game = {e.GameSignature.DisplayName} - {e.GameSignature.EntryGUID}, Property = {e.PropertyName}"));
+            AddLogData(new LogData($"LocalGameSignatureUpdated: Game = {e.GameSignature.DisplayName} - {e.GameSignature.EntryGUID}, Property = {e.PropertyName}"));
         }
 
         protected override void GameManagerClientOnMasterGameListXmlUpdateEvent(object sender,
                                                                                 GameListPathEventArgs e)
         {
             base.GameManagerClientOnMasterGameListXmlUpdateEvent(sender, e);
-            logData.Add(new LogData($"MasterGameListXmlUpdate: {e.GameListPath}"));
+            AddLogData(new LogData($"MasterGameListXmlUpdate: {e.GameListPath}"));
         }
 
         protected override void GameManagerClientOnMessageEvent(object sender, MessageEventArgs e)
         {
             base.GameManagerClientOnMessageEvent(sender, e);
-            logData.Add(new LogData(e.Message));
+            AddLogData(new LogData(e.Message));
         }
 
         protected override void GameManagerClientOnNotifyMglDownloadStatusEvent(object sender,
                                                                                 EgidDownloadNotifyStatusEventArgs e)
         {
             base.GameManagerClientOnNotifyMglDownloadStatusEvent(sender, e);
-            logData.Add(new LogData($"MglDownloadStatus: {e.Status} - {e.ErrorMessage}"));
+            AddLogData(new LogData($"MglDownloadStatus: {e.Status} - {e.ErrorMessage}"));
         }
 
         protected override void GameManagerClientOnProcessStartedEvent(object sender, ProcessInfoEventArgs e)
@@ -199,7 +198,7 @@ namespace GameManagerTestAppCore.ViewModels
             // it is off are not kept.
             if (WatchProcesses)
             {
-                logData.Add(new LogData($"ProcessStarted: {e.ProcessInfo}"));
+                AddLogData(new LogData($"ProcessStarted: {e.ProcessInfo}"));
             }
         }
 
@@ -208,68 +207,82 @@ namespace GameManagerTestAppCore.ViewModels
             base.GameManagerClientOnProcessStoppedEvent(sender, e);
             if (WatchProcesses)
             {
-                logData.Add(new LogData($"ProcessStopped: {e.ProcessInfo}"));
+                AddLogData(new LogData($"ProcessStopped: {e.ProcessInfo}"));
             }
         }
 
         protected override void GameManagerClientOnServiceConnectedEvent(object sender, EventArgs e)
         {
             base.GameManagerClientOnServiceConnectedEvent(sender, e);
-            logData.Add(new LogData("ServiceConnected"));
+            AddLogData(new LogData("ServiceConnected"));
         }
 
         protected override void GameManagerClientOnServiceDisconnectedEvent(object sender, Exception e)
         {
             base.GameManagerClientOnServiceDisconnectedEvent(sender, e);
-            logData.Add(new LogData("ServiceDisconnected"));
+            AddLogData(new LogData("ServiceDisconnected"));
         }
 
         protected override void GameManagerClientOnServiceReconnectedEvent(object sender, string e)
         {
             base.GameManagerClientOnServiceReconnectedEvent(sender, e);
-            logData.Add(new LogData("ServiceReconnected"));
+            AddLogData(new LogData("ServiceReconnected"));
         }
 
         protected override void GameManagerClientOnServiceSettingsUpdatedEvent(object sender,
                                                                                ServiceSettingsUpdatedEventArgs e)
         {
             base.GameManagerClientOnServiceSettingsUpdatedEvent(sender, e);
-            logData.Add(new LogData($"ServiceSettingsUpdated: {e.ServiceSettings}"));
+            AddLogData(new LogData($"ServiceSettingsUpdated: {e.ServiceSettings}"));
         }
 
         protected override void GameManagerClientOnUserGameListXmlUpdatedEvent(object sender,
                                                                                GameSignatureListWithUserIdEventArgs e)
         {
             base.GameManagerClientOnUserGameListXmlUpdatedEvent(sender, e);
-            logData.Add(new LogData($"UserGameListXmlUpdated: {e.GameSignatures.Count} games"));
+            AddLogData(new LogData($"UserGameListXmlUpdated: {e.GameSignatures.Count} games"));
         }
 
         protected override void GameManagerClientOnUserGameSignatureUpdatedEvent(object sender,
                                                                                  GameSignatureUpdatedEventArgs e)
         {
             base.GameManagerClientOnUserGameSignatureUpdatedEvent(sender, e);
-            logData.Add(new LogData($"UserGameSignatureUpdated: Game = {e.GameSignature.DisplayName} - {e.GameSignature.EntryGUID}, Property = {e.PropertyName}"));
+            AddLogData(new LogData($"UserGameSignatureUpdated: Game = {e.GameSignature.DisplayName} - {e.GameSignature.EntryGUID}, Property = {e.PropertyName}"));
         }
 
         protected override void GameManagerClientOnScanningFinishedEvent(object sender,
                                                                          GameScanningEventArgs e)
         {
             base.GameManagerClientOnScanningFinishedEvent(sender, e);
-            logData.Add(new LogData("Game scanning Finished"));
+            AddLogData(new LogData("Game scanning Finished"));
         }
 
         protected override void GameManagerClientOnScanningStartedEvent(object sender,
                                                                         GameScanningEventArgs e)
         {
             base.GameManagerClientOnScanningStartedEvent(sender, e);
-            logData.Add(new LogData("Game scanning started"));
+            AddLogData(new LogData("Game scanning started"));
         }
 
         private void ClearLogs()
         {
             // Empties the shared collection in place, so the existing binding and its
             // synchronization registration stay.
-            logData.Clear();
+            lock (syncLock)
+            {
+                logData.Clear();
+            }
+        }
+
+        /// <summary>
+        /// Adds a line under the registered lock, since service events add from other threads.
+        /// </summary>
+        private void AddLogData(LogData data)
+        {
+            lock (syncLock)
+            {
+                logData.Add(data);
+            }
         }
 
         private void InitializeCommands()
@@ -279,7 +292,7 @@ namespace GameManagerTestAppCore.ViewModels
 
         private void OnStatusMessageEventHandler(string message)
         {
-            logData.Add(new LogData(message));
+            AddLogData(new LogData(message));
         }
     }
 }
