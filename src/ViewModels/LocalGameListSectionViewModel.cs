@@ -145,9 +145,11 @@ namespace GameManagerTestAppCore.ViewModels
                 //Save local game list to XML file
                 XmlSerializer serializer = new XmlSerializer(typeof(List<GameSignature>));
                 // Written to a fixed path before the null check, so a null result is still
-                // serialized; any I/O failure lands in the catch below and leaves the list
+                // serialized. The folder is made when it is missing, and the file is closed even
+                // when writing fails; any I/O failure lands in the catch below and leaves the list
                 // unchanged.
-                TextWriter WriteFileStream = new StreamWriter(@"C:\ProgramData\Ixtelin\GameManager3\Data\testuser\LocalGameList.xml");
+                Directory.CreateDirectory(@"C:\ProgramData\Ixtelin\GameManager3\Data\testuser");
+                using TextWriter WriteFileStream = new StreamWriter(@"C:\ProgramData\Ixtelin\GameManager3\Data\testuser\LocalGameList.xml");
                 serializer.Serialize(WriteFileStream, lglList);
                 WriteFileStream.Close();
 

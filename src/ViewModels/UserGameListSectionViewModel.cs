@@ -206,7 +206,10 @@ namespace GameManagerTestAppCore.ViewModels
 
                 var uglList = await GameManagerClient.GetUserGameListAsync();
                 XmlSerializer sWriter = new XmlSerializer(typeof(List<GameSignature>));
-                TextWriter textWriter = new StreamWriter(@"C:\ProgramData\Ixtelin\GameManager3\Data\testuser\UserGameList.xml");
+                // The folder is made when it is missing, and the file is closed even when writing
+                // fails.
+                Directory.CreateDirectory(@"C:\ProgramData\Ixtelin\GameManager3\Data\testuser");
+                using TextWriter textWriter = new StreamWriter(@"C:\ProgramData\Ixtelin\GameManager3\Data\testuser\UserGameList.xml");
                 sWriter.Serialize(textWriter, uglList);
                 textWriter.Close();
 
