@@ -224,16 +224,18 @@ public abstract class GameListFilterableViewModelBase : HubClientViewModelBase
         GameSettingsList list = await this.GameManagerClient.GetGameSettingsListAsync();
         if (list != null)
         {
-            // A new dictionary is assigned so that change notification fires; adding to the old
-            // one would raise no event.
-            this.GameColors = new Dictionary<Guid, string>();
+            // A new dictionary is filled, then assigned, so that change notification fires once it
+            // holds the colours; adding to the old one would raise no event.
+            var gameColors = new Dictionary<Guid, string>();
             foreach (GameSettings gs in list.SettingsList)
             {
-                if (!this.GameColors.ContainsKey(gs.INFO_EntryGUID))
+                if (!gameColors.ContainsKey(gs.INFO_EntryGUID))
                 {
-                    this.GameColors.Add(gs.INFO_EntryGUID, gs.ATT_GameColor);
+                    gameColors.Add(gs.INFO_EntryGUID, gs.ATT_GameColor);
                 }
             }
+
+            this.GameColors = gameColors;
         }
     }
     /// <summary>
