@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -49,18 +50,23 @@ namespace GameManagerTestAppCore.Controls
         /// </summary>
         private void OnKeyDown(object sender, KeyEventArgs e)
         {
-            // Every key is marked handled, so the list box's own keyboard navigation never runs.
+            // A letter key is matched by its letter and a digit key by its digit, in either case:
+            // Key.A gives "A", Key.D1 gives "1". Every other key is left to the list box's own
+            // keyboard navigation.
+            var key = e.Key >= Key.D0 && e.Key <= Key.D9 ? (e.Key - Key.D0).ToString() : e.Key.ToString();
+            if (key.Length != 1)
+            {
+                return;
+            }
+
             e.Handled = true;
 
             var games = GamesListBox.ItemsSource.OfType<GameSignature>();
-            // The key's enum name is matched as is and case-sensitively: Key.A gives "A", Key.D1
-            // gives "D1".
-            var key = e.Key.ToString();
-            var filteredGames = games.Where(g => g.DisplayName.StartsWith(key)).ToList();
+            var filteredGames = games.Where(g => g.DisplayName.StartsWith(key, StringComparison.CurrentCultureIgnoreCase)).ToList();
             GameSignature nextGame = null;
 
             var selectedGame = GamesListBox.SelectedItem as GameSignature;
-            if (filteredGames.Count() > 1 && selectedGame != null && selectedGame.DisplayName.StartsWith(key))
+            if (filteredGames.Count() > 1 && selectedGame != null && selectedGame.DisplayName.StartsWith(key, StringComparison.CurrentCultureIgnoreCase))
             {
                 //Select next game in filter
                 var index = filteredGames.IndexOf(selectedGame);
