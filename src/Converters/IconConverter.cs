@@ -39,7 +39,8 @@ namespace GameManagerTestAppCore.Converters
             // failure returns null.
             if (icon == null) {
                 try {
-                    var bmp = System.Drawing.Bitmap.FromHicon((new System.Drawing.Icon(fileName)).Handle);
+                    using (var fileIcon = new System.Drawing.Icon(fileName))
+                    using (var bmp = System.Drawing.Bitmap.FromHicon(fileIcon.Handle))
                     using (var ms = new MemoryStream())
                     {
                         bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
