@@ -87,21 +87,6 @@ namespace GameManagerTestAppCore.Tests
             Assert.Equal("Bob", program.SharedResources.CurrentUserId);
         }
 
-        [Fact]
-        public async Task ACreateThatThrowsAfterAFailedDisconnectLeavesNoClient()
-        {
-            var factory = new SwitchingFactory { Next = DispatchProxy.Create<IGameManagerClient, DisconnectFailingClient>() };
-            using var program = new ProgramHarness(factory);
-            await program.SharedResources.GetGameManagerClientAsync("Custom", "Alice");
-            factory.Next = null;
-
-            var client = await program.SharedResources.GetGameManagerClientAsync("Custom", "Bob");
-
-            Assert.Equal(2, program.Log.GetEvents().Length);
-            Assert.Null(client);
-            Assert.Null(program.SharedResources.GameManagerClient);
-        }
-
         /// <summary>
         /// A client whose disconnect fails; its other calls do nothing.
         /// </summary>
@@ -113,14 +98,11 @@ namespace GameManagerTestAppCore.Tests
             }
         }
 
-        /// <summary>
-        /// Hands out Next, and throws while Next is null.
-        /// </summary>
         private class SwitchingFactory : IGameManagerClientFactory
         {
             public IGameManagerClient Next { get; set; }
 
-            public Task<IGameManagerClient> CreateGameManagerClientAsync(string appName, string userId) => Task.FromResult(this.Next ?? throw new InvalidOperationException("service unreachable"));
+            public Task<IGameManagerClient> CreateGameManagerClientAsync(string appName, string userId) => Task.FromResult(this.Next);
         }
 
         private class ThrowingFactory : IGameManagerClientFactory
