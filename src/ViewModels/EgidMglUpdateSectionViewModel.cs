@@ -40,7 +40,7 @@ namespace GameManagerTestAppCore.ViewModels
         private ObservableCollection<GameSignature> productionDifferentThanMgl;
         private GameSignature productionDifferentThanMglSelectedItem;
         private GameSignature productionDifferentThanMglSignature;
-        private GameSignature mglThanproductionDifferentSignature;
+        private GameSignature mglDifferentThanProductionSignature;
         private ReaderWriterLockSlim cancelLock = new ReaderWriterLockSlim();
         private bool requestCancelOperation;
         private string stagingAndMglDifferences;
@@ -48,10 +48,10 @@ namespace GameManagerTestAppCore.ViewModels
         private ObservableCollection<SelectableData<GameSignature>> stagingDifferentThanMgl;
         private SelectableData<GameSignature> stagingDifferentThanMglSelectedItem;
         private GameSignature stagingDifferentThanMglSignature;
-        private GameSignature mglDifferentThanstagingSignature;
+        private GameSignature mglDifferentThanStagingSignature;
         private ObservableCollection<SelectableData<GameSignature>> stagingDifferentThanProduction;
         private SelectableData<GameSignature> stagingDifferentThanProductionSelectedItem;
-        private SelectableData<GameSignature> productiongDifferentThanstaginSelectedItem;
+        private SelectableData<GameSignature> productionDifferentThanStagingSelectedItem;
         private string userName;
 
         #endregion Private Fields
@@ -153,7 +153,7 @@ namespace GameManagerTestAppCore.ViewModels
                     GameSignature mglValue;
                     if (mglLookup.TryGetValue(value.EntryGUID, out mglValue))
                     {
-                        this.MglThanproductionDifferentSignature = mglValue;
+                        this.MglDifferentThanProductionSignature = mglValue;
                         ProductionAndMglDifferences = GetDifferences(mglValue, value, "MGL", "Production");
                     }
                 }
@@ -173,16 +173,16 @@ namespace GameManagerTestAppCore.ViewModels
             }
         }
 
-        public GameSignature MglThanproductionDifferentSignature
+        public GameSignature MglDifferentThanProductionSignature
         {
             get
             {
-                return this.mglThanproductionDifferentSignature;
+                return this.mglDifferentThanProductionSignature;
             }
 
             set
             {
-                this.SetProperty(ref this.mglThanproductionDifferentSignature, value);
+                this.SetProperty(ref this.mglDifferentThanProductionSignature, value);
             }
         }
 
@@ -295,12 +295,12 @@ namespace GameManagerTestAppCore.ViewModels
         {
             get
             {
-                return this.mglDifferentThanstagingSignature;
+                return this.mglDifferentThanStagingSignature;
             }
 
             set
             {
-                this.SetProperty(ref this.mglDifferentThanstagingSignature, value);
+                this.SetProperty(ref this.mglDifferentThanStagingSignature, value);
             }
         }
 
@@ -346,12 +346,12 @@ namespace GameManagerTestAppCore.ViewModels
         {
             get
             {
-                return productiongDifferentThanstaginSelectedItem;
+                return productionDifferentThanStagingSelectedItem;
             }
 
             set
             {
-                this.SetProperty(ref productiongDifferentThanstaginSelectedItem, value);
+                this.SetProperty(ref productionDifferentThanStagingSelectedItem, value);
 
                 if (value != null && this.stageMGLSet != null)
                 {
