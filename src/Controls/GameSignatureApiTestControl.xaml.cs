@@ -141,16 +141,16 @@ namespace GameManagerTestAppCore.Controls
                 var invalidPathChars = Path.GetInvalidPathChars();
                 var invalidFileNameChars = Path.GetInvalidFileNameChars();
 
-                // 0xFFFF + 1 entries cover every char value, so indexing by any character stays in
-                // range.
-                invalidCharacterLookUpTable = new bool[0xFFFF + 1];
+                // char.MaxValue + 1 entries cover every char value, so indexing by any character
+                // stays in range.
+                invalidCharacterLookUpTable = new bool[char.MaxValue + 1];
                 foreach (var ch in invalidPathChars)
                 {
-                    invalidCharacterLookUpTable[(int)ch] = true;
+                    invalidCharacterLookUpTable[ch] = true;
                 }
                 foreach (var ch in invalidFileNameChars)
                 {
-                    invalidCharacterLookUpTable[(int)ch] = true;
+                    invalidCharacterLookUpTable[ch] = true;
                 }
             }
             // Removal only shrinks the text, so a buffer of the input length is enough; n counts
@@ -159,7 +159,7 @@ namespace GameManagerTestAppCore.Controls
             int n = 0;
             foreach (var ch in str)
             {
-                if (!invalidCharacterLookUpTable[(int)ch])
+                if (!invalidCharacterLookUpTable[ch])
                 {
                     array[n] = ch;
                     n++;

@@ -18,7 +18,7 @@ namespace GameManagerTestAppCore.ViewModels
 
         public object Data
         {
-            get { return (object)GetValue(DataProperty); }
+            get { return GetValue(DataProperty); }
             set { SetValue(DataProperty, value); }
         }
 
