@@ -62,11 +62,11 @@ public abstract class GameListFilterableViewModelBase : HubClientViewModelBase
             // Any change to a source item rebuilds the whole lookup from the Selected flags and
             // then refreshes the view. The filter reads only the lookup, so the lookup must follow
             // the checkboxes.
-            data.PropertyChanged += (object sender, PropertyChangedEventArgs args) =>
+            data.PropertyChanged += (sender, args) =>
             {
                 this.selectedSourcesLookup.Clear();
 
-                foreach (SelectableData<GameSignature.GameSourceEx> s in this.selectedSources.Where((SelectableData<GameSignature.GameSourceEx> s) => { return s.Selected; }))
+                foreach (SelectableData<GameSignature.GameSourceEx> s in this.selectedSources.Where(s => s.Selected))
                 {
                     this.selectedSourcesLookup.Add(s.Data);
                 }

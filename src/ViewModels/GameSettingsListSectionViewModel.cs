@@ -82,10 +82,7 @@ public class GameSettingsListSectionViewModel : HubClientViewModelBase
 
                 // A new collection sorted by display name is assigned, and the first item is
                 // selected. An empty list leaves the selection null.
-                this.GameSettings = new ObservableCollection<GameSettings>(settings.SettingsList.OrderBy((Ixtelin.GameScannerCommon.GameSettings g) =>
-                {
-                    return g.INFO_DisplayName;
-                }));
+                this.GameSettings = new ObservableCollection<GameSettings>(settings.SettingsList.OrderBy(g => g.INFO_DisplayName));
 
                 this.SelectedSetting = this.GameSettings.FirstOrDefault();
             }
@@ -105,10 +102,10 @@ public class GameSettingsListSectionViewModel : HubClientViewModelBase
     {
         // Both commands can run only while a client exists. ObservesProperty re-evaluates that
         // check whenever GameManagerClient changes.
-        this.CommandGetGameSettings = new DelegateCommand(this.GetGameSettings, () => { return this.GameManagerClient != null; })
+        this.CommandGetGameSettings = new DelegateCommand(this.GetGameSettings, () => this.GameManagerClient != null)
             .ObservesProperty(() => this.GameManagerClient);
 
-        this.CommandClearGameSettings = new DelegateCommand(this.ClearGameSettings, () => { return this.GameManagerClient != null; })
+        this.CommandClearGameSettings = new DelegateCommand(this.ClearGameSettings, () => this.GameManagerClient != null)
             .ObservesProperty(() => this.GameManagerClient);
     }
 }
