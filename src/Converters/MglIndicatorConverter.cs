@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Windows.Data;
 using System.Windows.Media;
+using Ixtelin.GameScannerCommon;
 
 namespace GameManagerTestAppCore.Converters
 {
@@ -19,13 +20,13 @@ namespace GameManagerTestAppCore.Converters
                 return Brushes.Transparent;
             }
 
-            Ixtelin.GameScannerCommon.GameSignature gameSignature = null;
+            GameSignature gameSignature = null;
             HashSet<Guid> knownGuids = null;
 
             // Values of the wrong type become null and fall through to transparent.
             if(values[1] != null)
             {
-                gameSignature = values[1] as Ixtelin.GameScannerCommon.GameSignature;
+                gameSignature = values[1] as GameSignature;
             }
 
             if(values[2] != null)
@@ -43,7 +44,7 @@ namespace GameManagerTestAppCore.Converters
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            throw new System.NotImplementedException();
+            throw new NotImplementedException();
         }
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using GameManagerTestAppCore.Models;
+using Ixtelin.GameScannerCommon;
 using Prism.Commands;
 using Prism.Events;
 
@@ -12,12 +13,12 @@ namespace GameManagerTestAppCore.ViewModels
     /// </summary>
     public class RunningGameListSectionViewModel : GameListFilterableViewModelBase
     {
-        private ObservableCollection<Ixtelin.GameScannerCommon.GameSignature> rglSource;
+        private ObservableCollection<GameSignature> rglSource;
 
         public RunningGameListSectionViewModel(ISharedResources sharedResources, IEventAggregator eventAggregator)
             : base(sharedResources, eventAggregator)
         {
-            rglSource = new ObservableCollection<Ixtelin.GameScannerCommon.GameSignature>();
+            rglSource = new ObservableCollection<GameSignature>();
             UpdateViewSource(rglSource);
 
             InitializeCommands();
@@ -25,7 +26,7 @@ namespace GameManagerTestAppCore.ViewModels
 
         public DelegateCommand CommandGetRunningGameList { get; private set; }
 
-        public ObservableCollection<Ixtelin.GameScannerCommon.GameSignature> RglSource
+        public ObservableCollection<GameSignature> RglSource
         {
             get => rglSource;
             set
@@ -57,7 +58,7 @@ namespace GameManagerTestAppCore.ViewModels
                     }
 
                     // Sorted by display name. The PIDs are dropped here.
-                    RglSource = new ObservableCollection<Ixtelin.GameScannerCommon.GameSignature>(rglWithPid.OrderBy(g => g.Signature.DisplayName).Select(g => g.Signature));
+                    RglSource = new ObservableCollection<GameSignature>(rglWithPid.OrderBy(g => g.Signature.DisplayName).Select(g => g.Signature));
                     // Selects the first game, or null when nothing is running.
                     SelectedSignature = RglSource.FirstOrDefault();
                     return;
