@@ -48,8 +48,8 @@ namespace GameManagerTestAppCore.ViewModels
         }
 
         /// <summary>
-        /// Async void because it backs a command. An exception thrown by the awaited call has no
-        /// caller to catch it, so the second status message is then never published.
+        /// Async void because it backs a command. The shared resources log a failed connection
+        /// themselves, so the second status message is published either way.
         /// </summary>
         private async void CreateGmsClient()
         {

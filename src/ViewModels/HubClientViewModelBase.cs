@@ -28,8 +28,8 @@ namespace GameManagerTestAppCore.ViewModels
             // exists is subscribed to at construction.
             GameManagerClient = sharedResources.GameManagerClient;
             StatusMessageEvent = eventAggregator.GetEvent<StatusMessageEvent>();
-            // This subscription is never removed in the code shown, so the shared resources hold a
-            // reference to this view model for as long as they live.
+            // This subscription is never removed, so the shared resources hold a reference to this
+            // view model for as long as they live.
             sharedResources.PropertyChanged += SharedResourcesOnPropertyChanged;
         }
 

@@ -610,7 +610,7 @@ namespace GameManagerTestAppCore.ViewModels
         {
             try
             {
-                // save to local machine machine
+                // save to local machine
                 var mglPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Ixtelin\GameManager3\MasterGameList.xml");
                 StatusMessageEvent.Publish($"Saving MGL to: {mglPath}");
                 var gameSignatureList = new GameSignatureList();
